@@ -19,7 +19,7 @@ namespace KBiCargoBD
     {
         #region Variables
         /// <summary>
-        /// Replaced on every Set_Appserver call; the previous channel is not closed there, and
+        /// Replaced on every Set_Appserver call, which aborts the previous channel first, so
         /// Dispose only handles the current one.
         /// </summary>
         private IKBiCargoWCF com;
@@ -72,6 +72,10 @@ namespace KBiCargoBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+            {
+                ((IClientChannel)com).Abort();
+            }
             com = new KactusDiscovery.ServiceWrapper<KBiCargoBD.ServiceReference.IKBiCargoWCF>(valueA, valueB).Channel;
         }
 
@@ -596,7 +600,7 @@ namespace KBiCargoBD
         }
         /// <summary>
         /// A faulted channel can only be aborted, because Close on it would throw. A channel in any
-        /// other state is closed gracefully.
+        /// other state is closed gracefully, and aborted if that close fails.
         /// </summary>
         public void Dispose()
         {
@@ -610,7 +614,18 @@ namespace KBiCargoBD
                 else
                 {
                     // Escape path #2 -> Terminate after notifications
-                    ((ICommunicationObject)com).Close();
+                    try
+                    {
+                        ((ICommunicationObject)com).Close();
+                    }
+                    catch (CommunicationException)
+                    {
+                        ((IClientChannel)com).Abort();
+                    }
+                    catch (TimeoutException)
+                    {
+                        ((IClientChannel)com).Abort();
+                    }
                 }
             }
         }
