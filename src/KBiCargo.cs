@@ -221,9 +221,9 @@ namespace KBiCargoBD
                 return com.AS_DataRequest(ProviderName, x);
 
             }
-            catch (TimeoutException timeELite)
+            catch (TimeoutException timeoutEx)
             {
-                throw new COMException(timeELite.GetType().FullName + Message);
+                throw new COMException(timeoutEx.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -246,9 +246,9 @@ namespace KBiCargoBD
                 InicializaServer();
                 return com.AS_GetProviderNames();
             }
-            catch (TimeoutException timeELite)
+            catch (TimeoutException timeoutEx)
             {
-                throw new COMException(timeELite.GetType().FullName + Message);
+                throw new COMException(timeoutEx.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -271,9 +271,9 @@ namespace KBiCargoBD
                 InicializaServer();
                 return com.AS_GetParams(ProviderName, ref OwnerData);
             }
-            catch (TimeoutException timeELite)
+            catch (TimeoutException timeoutEx)
             {
-                throw new COMException(timeELite.GetType().FullName + Message);
+                throw new COMException(timeoutEx.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -296,9 +296,9 @@ namespace KBiCargoBD
                 InicializaServer();
                 return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
-            catch (TimeoutException timeELite)
+            catch (TimeoutException timeoutEx)
             {
-                throw new COMException(timeELite.GetType().FullName + Message);
+                throw new COMException(timeoutEx.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -323,9 +323,9 @@ namespace KBiCargoBD
             {
                 throw new COMException(cex.Message);
             }
-            catch (TimeoutException timeELite)
+            catch (TimeoutException timeoutEx)
             {
-                throw new COMException(timeELite.GetType().FullName + Message);
+                throw new COMException(timeoutEx.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -395,9 +395,9 @@ namespace KBiCargoBD
             {
                 throw new COMException(cex.GetType().FullName + Message);
             }
-            catch (TimeoutException timeELite)
+            catch (TimeoutException timeoutEx)
             {
-                throw new COMException(timeELite.GetType().FullName + Message);
+                throw new COMException(timeoutEx.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -419,9 +419,9 @@ namespace KBiCargoBD
             {
             throw new COMException(cex.GetType().FullName + "  " + Message); 
             }
-            catch (TimeoutException timeELite)
+            catch (TimeoutException timeoutEx)
             {
-            throw new COMException(timeELite.GetType().FullName + "  " + Message); 
+            throw new COMException(timeoutEx.GetType().FullName + "  " + Message); 
             }
             catch (Exception ex)
             {
@@ -443,9 +443,9 @@ namespace KBiCargoBD
             {
             throw new COMException(cex.GetType().FullName + "  " + Message); 
             }
-            catch (TimeoutException timeELite)
+            catch (TimeoutException timeoutEx)
             {
-            throw new COMException(timeELite.GetType().FullName + "  " + Message); 
+            throw new COMException(timeoutEx.GetType().FullName + "  " + Message); 
             }
             catch (Exception ex)
             {
@@ -471,9 +471,9 @@ namespace KBiCargoBD
             {
                 throw new COMException(cex.GetType().FullName + "  " + Message);
             }
-            catch (TimeoutException timeELite)
+            catch (TimeoutException timeoutEx)
             {
-                throw new COMException(timeELite.GetType().FullName + "  " + Message);
+                throw new COMException(timeoutEx.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
@@ -497,9 +497,9 @@ namespace KBiCargoBD
             {
             throw new COMException(cex.GetType().FullName + "  " + Message); 
             }
-            catch (TimeoutException timeELite)
+            catch (TimeoutException timeoutEx)
             {
-            throw new COMException(timeELite.GetType().FullName + "  " + Message); 
+            throw new COMException(timeoutEx.GetType().FullName + "  " + Message); 
             }
             catch (Exception ex)
             {
@@ -522,9 +522,9 @@ namespace KBiCargoBD
             {
             throw new COMException(cex.GetType().FullName + "  " + Message); 
             }
-            catch (TimeoutException timeELite)
+            catch (TimeoutException timeoutEx)
             {
-            throw new COMException(timeELite.GetType().FullName + "  " + Message); 
+            throw new COMException(timeoutEx.GetType().FullName + "  " + Message); 
             }
             catch (Exception ex)
             {
@@ -589,9 +589,9 @@ namespace KBiCargoBD
             {
             throw new COMException(cex.GetType().FullName + "  " + Message);
             }
-            catch (TimeoutException timeELite)
+            catch (TimeoutException timeoutEx)
             {
-            throw new COMException(timeELite.GetType().FullName + "  " + Message);
+            throw new COMException(timeoutEx.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
