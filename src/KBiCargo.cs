@@ -107,7 +107,7 @@ namespace KBiCargoBD
             {
                 throw new COMException(faultEx.Message);
             }
-            catch (CommunicationException cex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 k = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
@@ -122,7 +122,7 @@ namespace KBiCargoBD
                 }
 
             }
-            catch (TimeoutException ex)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 k = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
@@ -169,7 +169,7 @@ namespace KBiCargoBD
 
                 throw new COMException(faultEx.Message);
             }
-            catch (CommunicationException cex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 object s = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref x, ref OwnerData);
@@ -177,7 +177,7 @@ namespace KBiCargoBD
                 return s;
             }
 
-            catch (TimeoutException ex)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 object s = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref x, ref OwnerData);
@@ -215,7 +215,7 @@ namespace KBiCargoBD
             {
                 throw new COMException(faultEx.Message);
             }
-            catch (CommunicationException cex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_DataRequest(ProviderName, x);
@@ -241,7 +241,7 @@ namespace KBiCargoBD
             {
                 throw new COMException(faultEx.Message);
             }
-            catch (CommunicationException cex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_GetProviderNames();
@@ -266,7 +266,7 @@ namespace KBiCargoBD
             {
                 throw new COMException(faultEx.Message);
             }
-            catch (CommunicationException cex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_GetParams(ProviderName, ref OwnerData);
@@ -291,7 +291,7 @@ namespace KBiCargoBD
             {
                 throw new COMException(faultEx.Message);
             }
-            catch (CommunicationException cex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
@@ -549,7 +549,7 @@ namespace KBiCargoBD
             {
                 throw new COMException(faultEx.Message);
             }
-            catch (CommunicationException cex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 object[] xarray = (object[])pDataIN; object[] p3;
@@ -557,7 +557,7 @@ namespace KBiCargoBD
                 pDataOUT = p3;
                 return p;
             }
-            catch (TimeoutException ex)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 object[] xarray = (object[])pDataIN; object[] p3;
