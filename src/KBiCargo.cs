@@ -76,7 +76,7 @@ namespace KBiCargoBD
             {
                 ((IClientChannel)com).Abort();
             }
-            com = new KactusDiscovery.ServiceWrapper<KBiCargoBD.ServiceReference.IKBiCargoWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<IKBiCargoWCF>(valueA, valueB).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)
@@ -151,7 +151,7 @@ namespace KBiCargoBD
 
             // The contract needs object[]. A scalar Params, for example "" or 5, is wrapped as a
             // one-element array like { 5 }.
-            if (Params is object[] && !(Params is System.DBNull)) x = (object[])Params; else
+            if (Params is object[]) x = (object[])Params; else
             {
                 x = new object[1];
                 x[0] = Params;
@@ -458,7 +458,7 @@ namespace KBiCargoBD
         {
             try
             {
-                object[] xarray = (object[])pArrPrograma; ;
+                object[] xarray = (object[])pArrPrograma;
                 object[] p3;
                 com.BuscarPathProgramaArreglo(xarray, pStParams, pStTipUsua, pStCodUsua, out p3);
                 pDataOUT = p3;
@@ -486,8 +486,7 @@ namespace KBiCargoBD
             try
             {
             object[] xarray = (object[])pDataIN;
-            int ressultado = com.GenerarRMT(xarray);
-            return ressultado;
+            return com.GenerarRMT(xarray);
             }
             catch (FaultException faultEx)
             {
