@@ -382,10 +382,10 @@ namespace KBiCargoBD
             try
             {
                 object[] datosSalida;
-                int resultadoLogin = com.Generic(x, out datosSalida);
+                int resultado = com.Generic(x, out datosSalida);
                 pDataOUT = datosSalida;
 
-                return resultadoLogin;
+                return resultado;
             }
             catch (FaultException faultEx)
             {
@@ -459,9 +459,9 @@ namespace KBiCargoBD
             try
             {
                 object[] xarray = (object[])pArrPrograma;
-                object[] p3;
-                com.BuscarPathProgramaArreglo(xarray, pStParams, pStTipUsua, pStCodUsua, out p3);
-                pDataOUT = p3;
+                object[] datosSalida;
+                com.BuscarPathProgramaArreglo(xarray, pStParams, pStTipUsua, pStCodUsua, out datosSalida);
+                pDataOUT = datosSalida;
             }
             catch (FaultException faultEx)
             {
@@ -539,10 +539,10 @@ namespace KBiCargoBD
         {
             try
             {
-                object[] xarray = (object[])pDataIN; object[] p3;
-                int p = com.EjecutarSQL(xarray, out p3, out pStError);
-                pDataOUT = p3;
-                return p;
+                object[] xarray = (object[])pDataIN; object[] datosSalida;
+                int resultado = com.EjecutarSQL(xarray, out datosSalida, out pStError);
+                pDataOUT = datosSalida;
+                return resultado;
             }
             catch (FaultException faultEx)
             {
@@ -551,18 +551,18 @@ namespace KBiCargoBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                object[] xarray = (object[])pDataIN; object[] p3;
-                int p = com.EjecutarSQL(xarray, out p3, out pStError);
-                pDataOUT = p3;
-                return p;
+                object[] xarray = (object[])pDataIN; object[] datosSalida;
+                int resultado = com.EjecutarSQL(xarray, out datosSalida, out pStError);
+                pDataOUT = datosSalida;
+                return resultado;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                object[] xarray = (object[])pDataIN; object[] p3;
-                int p = com.EjecutarSQL(xarray, out p3, out pStError);
-                pDataOUT = p3;
-                return p;
+                object[] xarray = (object[])pDataIN; object[] datosSalida;
+                int resultado = com.EjecutarSQL(xarray, out datosSalida, out pStError);
+                pDataOUT = datosSalida;
+                return resultado;
             }
             catch (Exception ex)
             {
@@ -575,10 +575,10 @@ namespace KBiCargoBD
             try
             {
                 object[] xarray = (object[])pDataIn;
-                object[] p3;
-                int p = com.EnviarCorreo(xarray, out p3, out pStError);
-                pDataOut = p3;
-                return p;
+                object[] datosSalida;
+                int resultado = com.EnviarCorreo(xarray, out datosSalida, out pStError);
+                pDataOut = datosSalida;
+                return resultado;
             }
             catch (FaultException faultEx)
             {
