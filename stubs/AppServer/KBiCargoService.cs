@@ -16,28 +16,28 @@ namespace AppServer
         /// </summary>
         public bool LoggedIn;
 
-        private void Name(string provider)
+        private void AddProvider(string provider)
         {
             if (!providers.Contains(provider)) providers.Add(provider);
         }
 
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
-            Name(ProviderName);
+            AddProvider(ProviderName);
             ErrorCount = 0;
             return null;
         }
 
         public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object[] Params, ref object OwnerData)
         {
-            Name(ProviderName);
+            AddProvider(ProviderName);
             RecsOut = Params == null ? 0 : Params.Length;
             return new object[] { ProviderName, Count, Options, CommandText, Params, OwnerData };
         }
 
         public object AS_DataRequest(string ProviderName, object[] Data)
         {
-            Name(ProviderName);
+            AddProvider(ProviderName);
             return new object[] { ProviderName, Data };
         }
 
@@ -48,19 +48,19 @@ namespace AppServer
 
         public object AS_GetParams(string ProviderName, ref object OwnerData)
         {
-            Name(ProviderName);
+            AddProvider(ProviderName);
             return new object[] { ProviderName, OwnerData };
         }
 
         public object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData)
         {
-            Name(ProviderName);
+            AddProvider(ProviderName);
             return new object[] { ProviderName, Row, RequestType, OwnerData };
         }
 
         public void AS_Execute(string ProviderName, string CommandText, ref object Params, ref object OwnerData)
         {
-            Name(ProviderName);
+            AddProvider(ProviderName);
         }
 
         public int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError)
